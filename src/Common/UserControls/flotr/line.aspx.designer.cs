@@ -1,0 +1,5 @@
+public partial class Common_UserControls_flotr_line
+{
+    protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    protected global::System.Web.UI.HtmlControls.HtmlGenericControl divContainer;
+}
