@@ -4,7 +4,7 @@ public class ProjSettings
 {
     #region "Function"
     /// <summary>Application-absolute URL of an application-relative path.</summary>
-    public static string ResoveURL(string url, Page page)
+    public static string ResolveURL(string url, Page page)
     {
         return page.ResolveUrl("~/" + url);
     }

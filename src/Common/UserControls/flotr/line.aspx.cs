@@ -54,12 +54,12 @@ public partial class Common_UserControls_flotr_line : System.Web.UI.Page
         Response.Cache.SetNoStore();
         Response.Cache.SetExpires(new DateTime(1900, 1, 1, 0, 0, 0, 0));
 
-        this.Page.ClientScript.RegisterClientScriptInclude("prototype", ProjSettings.ResoveURL("Common/Scripts/flotr/prototype.js", this.Page));
-        this.Page.ClientScript.RegisterClientScriptInclude("excanvas", ProjSettings.ResoveURL("Common/Scripts/flotr/excanvas.js", this.Page));
-        this.Page.ClientScript.RegisterClientScriptInclude("base64", ProjSettings.ResoveURL("Common/Scripts/flotr/base64.js", this.Page));
-        this.Page.ClientScript.RegisterClientScriptInclude("canvas2image", ProjSettings.ResoveURL("Common/Scripts/flotr/canvas2image.js", this.Page));
-        this.Page.ClientScript.RegisterClientScriptInclude("canvastext", ProjSettings.ResoveURL("Common/Scripts/flotr/canvastext.js", this.Page));
-        this.Page.ClientScript.RegisterClientScriptInclude("flotr", ProjSettings.ResoveURL("Common/Scripts/flotr/flotr.js", this.Page));
+        this.Page.ClientScript.RegisterClientScriptInclude("prototype", ProjSettings.ResolveURL("Common/Scripts/flotr/prototype.js", this.Page));
+        this.Page.ClientScript.RegisterClientScriptInclude("excanvas", ProjSettings.ResolveURL("Common/Scripts/flotr/excanvas.js", this.Page));
+        this.Page.ClientScript.RegisterClientScriptInclude("base64", ProjSettings.ResolveURL("Common/Scripts/flotr/base64.js", this.Page));
+        this.Page.ClientScript.RegisterClientScriptInclude("canvas2image", ProjSettings.ResolveURL("Common/Scripts/flotr/canvas2image.js", this.Page));
+        this.Page.ClientScript.RegisterClientScriptInclude("canvastext", ProjSettings.ResolveURL("Common/Scripts/flotr/canvastext.js", this.Page));
+        this.Page.ClientScript.RegisterClientScriptInclude("flotr", ProjSettings.ResolveURL("Common/Scripts/flotr/flotr.js", this.Page));
 
         divContainer.Attributes["style"] = "width:" + this.m_KeyWidth + "px;height:" + this.m_KeyHeight + "px";
     }

@@ -61,10 +61,10 @@ public partial class Common_UserControls_flotr_pie : System.Web.UI.Page
 
         this.Page.Header.Controls.AddAt(this.Page.Header.Controls.Count, link);
         //Add script
-        this.Page.ClientScript.RegisterClientScriptInclude("jquery", ProjSettings.ResoveURL("Common/Scripts/jquery-1.7.1.min.js", this.Page));
-        this.Page.ClientScript.RegisterClientScriptInclude("jquery.jqplot", ProjSettings.ResoveURL("Common/Scripts/jqPlot/jquery.jqplot.min.js", this.Page));
-        this.Page.ClientScript.RegisterClientScriptInclude("jqplot.pieRenderer", ProjSettings.ResoveURL("Common/Scripts/jqPlot/jqplot.pieRenderer.min.js", this.Page));
-        this.Page.ClientScript.RegisterClientScriptInclude("excanvas", ProjSettings.ResoveURL("Common/Scripts/jqPlot/excanvas.min.js", this.Page));
+        this.Page.ClientScript.RegisterClientScriptInclude("jquery", ProjSettings.ResolveURL("Common/Scripts/jquery-1.7.1.min.js", this.Page));
+        this.Page.ClientScript.RegisterClientScriptInclude("jquery.jqplot", ProjSettings.ResolveURL("Common/Scripts/jqPlot/jquery.jqplot.min.js", this.Page));
+        this.Page.ClientScript.RegisterClientScriptInclude("jqplot.pieRenderer", ProjSettings.ResolveURL("Common/Scripts/jqPlot/jqplot.pieRenderer.min.js", this.Page));
+        this.Page.ClientScript.RegisterClientScriptInclude("excanvas", ProjSettings.ResolveURL("Common/Scripts/jqPlot/excanvas.min.js", this.Page));
   
         divContainer.Attributes["style"] = "width:" + this.m_KeyWidth + "px;height:" + this.m_KeyHeight + "px;margin-top:10px";
     }
