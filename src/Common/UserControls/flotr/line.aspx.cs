@@ -81,14 +81,14 @@ public partial class Common_UserControls_flotr_line : System.Web.UI.Page
                 builder.AppendLine(",");
             }
             builder.AppendLine("    s" + (i + 1).ToString() + "={label:'" + HttpUtility.JavaScriptStringEncode(this.m_KeyPointerGroup.Split(',')[i]) + "',data:[");
-            var x = this.m_KeyPointerValue.Split(';')[i];
-            for (int j = 0; j < x.Split(',').Length; j++)
+            var seriesValues = this.m_KeyPointerValue.Split(';')[i];
+            for (int j = 0; j < seriesValues.Split(',').Length; j++)
             {
                 if (j != 0)
                 {
                     builder.AppendLine(",");
                 }
-                builder.AppendLine("[" + j + "," + ToScriptNumber(x.Split(',')[j]) + "]");
+                builder.AppendLine("[" + j + "," + ToScriptNumber(seriesValues.Split(',')[j]) + "]");
             }
 
             builder.AppendLine("]}");
@@ -114,16 +114,16 @@ public partial class Common_UserControls_flotr_line : System.Web.UI.Page
 
 
        
-        for (int i = 0, j = this.m_KeyPointerName.Split(',').Length / 10; i < this.m_KeyPointerName.Split(',').Length; i++)
+        for (int i = 0, labelStep = this.m_KeyPointerName.Split(',').Length / 10; i < this.m_KeyPointerName.Split(',').Length; i++)
         {
             if (i != 0)
             {
                 builder.AppendLine(",");
             }
-            if(j !=0)
+            if(labelStep !=0)
             {
                 
-                builder.AppendLine("[" + i + ",'" + (i % j != 0 ? "" : HttpUtility.JavaScriptStringEncode(this.m_KeyPointerName.Split(',')[i])) + "']");
+                builder.AppendLine("[" + i + ",'" + (i % labelStep != 0 ? "" : HttpUtility.JavaScriptStringEncode(this.m_KeyPointerName.Split(',')[i])) + "']");
             }else{
                 builder.AppendLine("[" + i + ",'" + HttpUtility.JavaScriptStringEncode(this.m_KeyPointerName.Split(',')[i]) + "']");
             }
